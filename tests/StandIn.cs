@@ -70,10 +70,10 @@ namespace ComBridge.Tests
             return client;
         }
 
-        public AppServerComClient LogIn(string user, string password = "secret")
+        public AppServerComClient LogIn(string user)
         {
             var client = Connect();
-            Assert.Equal(0, client.ProgramLogin(new object[] { user, password }, out _, out _));
+            Assert.Equal(0, client.ProgramLogin(new object[] { user, "secret" }, out _, out _));
             return client;
         }
 

@@ -27,11 +27,16 @@ namespace AppServer
             return value == null ? "null" : items != null ? "{" + string.Join(",", items.Select(Show)) + "}" : "'" + value + "'";
         }
 
+        static void Print(string call, params object[] values)
+        {
+            Console.WriteLine(call + string.Concat(values.Select(value => " " + Show(value))));
+        }
+
         /// <summary>Prints the call with the values it came with and refuses it before a login in
         /// this session.</summary>
         void Serve(string call, params object[] values)
         {
-            Console.WriteLine(call + string.Concat(values.Select(value => " " + Show(value))));
+            Print(call, values);
             if (user == null)
                 throw new FaultException("Please log in first (" + call + ")");
         }
@@ -47,7 +52,7 @@ namespace AppServer
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             string name = pDataIN.Length > 0 ? pDataIN[0] as string : null;
-            Console.WriteLine("ProgramLogin " + Show(name));
+            Print("ProgramLogin", name);
             string password = pDataIN.Length > 1 ? pDataIN[1] as string : null;
             pDataOUT = new object[0];
             pStError = string.IsNullOrEmpty(name) ? "The user is missing"
@@ -150,8 +155,9 @@ namespace AppServer
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
         {
             Serve("AS_Execute", ProviderName, CommandText);
-            Records(ProviderName).Add(CommandText);
-            Params = Records(ProviderName).Count;
+            List<string> list = Records(ProviderName);
+            list.Add(CommandText);
+            Params = list.Count;
         }
     }
 
@@ -186,12 +192,12 @@ namespace AppServer
     {
         static void Main(string[] args)
         {
+            string address = "net.tcp://localhost:" + args[0] + "/" + args[1];
             var host = new ServiceHost(typeof(AppServerStandIn));
-            host.AddServiceEndpoint(typeof(IAppServerWCF), new NetTcpBinding(SecurityMode.None),
-                "net.tcp://localhost:" + args[0] + "/" + args[1]);
+            host.AddServiceEndpoint(typeof(IAppServerWCF), new NetTcpBinding(SecurityMode.None), address);
             host.Description.Behaviors.Add(new FaultWithRelatesTo());
             host.Open();
-            Console.WriteLine("Listening on net.tcp://localhost:" + args[0] + "/" + args[1]);
+            Console.WriteLine("Listening on " + address);
             while (Console.ReadLine() != null) { }
             host.Close();
         }
