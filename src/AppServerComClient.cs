@@ -81,9 +81,8 @@ namespace ComBridge
             }
             catch (System.TimeoutException e)
             {
-                InicializaServer();
-                vError = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return vError == null ? DBNull.Value : (object)vError;
+                // Not retried: the server may already have applied the delta.
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -278,10 +277,14 @@ namespace ComBridge
         #region IAppServerComClient Members
 
         /// <summary>
-        /// Replaces the channel with a new one and does not close the previous channel.
+        /// Replaces the channel with a new one after closing the previous channel, or aborting it
+        /// when it can no longer be closed.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
+            if (com != null)
+                try { ((IClientChannel)com).Close(); }
+                catch (Exception) { ((IClientChannel)com).Abort(); }
             g_valueA = valueA;
             g_valueB = valueB;
             com = new ServiceWrapper<IAppServerWCF>(valueA,valueB).Channel;
@@ -487,9 +490,9 @@ namespace ComBridge
         }
 
         /// <summary>
-        /// Like AS_GetRecords, this retries once after re-login on a communication error or
-        /// timeout. The input is cast again inside each handler because the variables in the try
-        /// block are out of scope there.
+        /// Like AS_GetRecords, this retries once after re-login on a communication error, but not
+        /// on a timeout. The input is cast again inside the handler because the variables in the
+        /// try block are out of scope there.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -519,13 +522,8 @@ namespace ComBridge
             }
             catch (System.TimeoutException e)
             {
-                InicializaServer();
-                object[] vParms = (object[])pDataIN;
-                object[] vParamsOut;
-                int ret;
-                ret = com.EjecutarSQL(vParms, out vParamsOut, out pStError);
-                pDataOUT = vParamsOut;
-                return ret;
+                // Not retried: the server may already have run the statement.
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

@@ -50,6 +50,11 @@ namespace ComBridge.Tests
             Assert.Equal(DBNull.Value, client.AS_ApplyUpdates("stock", "delta", 5, out int errors, ref owner));
             Assert.Equal(0, errors);
             Assert.Equal("owner-7", owner);
+            using var slow = new StandIn();
+            using var late = slow.LogIn("late");
+            StandIn.TimeOutNextCall(late);
+            var timeout = Assert.Throws<COMException>(() => late.AS_ApplyUpdates("stock", "once", 5, out _, ref owner));
+            Assert.StartsWith("System.TimeoutException", timeout.Message);
         }
 
         [Fact]
@@ -146,6 +151,11 @@ namespace ComBridge.Tests
             Assert.Equal("", error);
             Assert.Equal(1, client.EjecutarSQL(new object[] { "" }, out _, out error));
             Assert.Equal("The SQL statement is empty", error);
+            using var slow = new StandIn();
+            using var late = slow.LogIn("late");
+            StandIn.TimeOutNextCall(late);
+            var timeout = Assert.Throws<COMException>(() => late.EjecutarSQL(new object[] { "DELETE FROM t" }, out _, out _));
+            Assert.StartsWith("System.TimeoutException", timeout.Message);
         }
 
         [Fact]

@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.ServiceModel;
 using System.Threading;
 using ComBridge;
 using Xunit;
@@ -76,6 +78,13 @@ namespace ComBridge.Tests
             Assert.Equal(0, client.ProgramLogin(new object[] { user, "secret" }, out _, out _));
             return client;
         }
+
+        /// <summary>Gives the client's channel so short a timeout that its next call times out
+        /// after it was sent, as on a slow server. Mono's listener may then leave the next connection
+        /// unserved, so such a client gets a stand-in of its own.</summary>
+        public static void TimeOutNextCall(AppServerComClient client) =>
+            ((IContextChannel)typeof(AppServerComClient).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(client)).OperationTimeout = TimeSpan.FromTicks(1);
 
         /// <summary>Waits for a line the stand-in printed; it is read from its output a little
         /// after the reply.</summary>
