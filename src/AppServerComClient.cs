@@ -34,8 +34,8 @@ namespace ComBridge
         /// Connection values are kept so InicializaServer can rebuild the channel with the same
         /// arguments.
         /// </summary>
-        String g_valueA = null;
-        String g_valueB = null;
+        String g_serverAddress = null;
+        String g_serviceName = null;
         /// <summary>
         /// Text shown to the COM caller when a call times out or the channel drops and no retry is
         /// made.
@@ -49,7 +49,7 @@ namespace ComBridge
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_serverAddress, g_serviceName);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
@@ -280,14 +280,14 @@ namespace ComBridge
         /// Replaces the channel with a new one after closing the previous channel, or aborting it
         /// when it can no longer be closed.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string serverAddress, string serviceName)
         {
             if (com != null)
                 try { ((IClientChannel)com).Close(); }
                 catch (Exception) { ((IClientChannel)com).Abort(); }
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IAppServerWCF>(valueA,valueB).Channel;
+            g_serverAddress = serverAddress;
+            g_serviceName = serviceName;
+            com = new ServiceWrapper<IAppServerWCF>(serverAddress,serviceName).Channel;
         }
 
         /// <summary>

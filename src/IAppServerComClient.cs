@@ -12,7 +12,7 @@ namespace ComBridge
     [Guid("04B8BD04-4265-4C42-BDA7-2CB498D7756F")]
     public interface IAppServerComClient
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string serverAddress, string serviceName);
 		int ProgramLogin( object p_data_in, out object p_data_out, out string p_txtError );
         
         int Generic(object pDataIN, out object pDataOUT);

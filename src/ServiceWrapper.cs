@@ -3,15 +3,15 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens a sessionful channel of contract T to the service valueB on the application server
-    /// valueA, given as host:port.
+    /// Opens a sessionful channel of contract T to the service serviceName on the application
+    /// server at serverAddress, given as host:port.
     /// </summary>
     public class ServiceWrapper<T>
     {
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string serverAddress, string serviceName)
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+                new EndpointAddress("net.tcp://" + serverAddress + "/" + serviceName));
             Channel = factory.CreateChannel();
         }
 
