@@ -63,7 +63,7 @@ namespace ComBridge
                 vError = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);                
                 // The COM caller gets DBNull instead of null, so a missing error result reaches it
                 // as a variant null.
-                return vError == null ? DBNull.Value : (object)vError;
+                return vError == null ? DBNull.Value : vError;
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -77,7 +77,7 @@ namespace ComBridge
                 // method unwrapped, because a catch block does not guard its own body.
                 InicializaServer();
                 vError = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return vError == null ? DBNull.Value : (object)vError;
+                return vError == null ? DBNull.Value : vError;
             }
             catch (System.TimeoutException e)
             {
@@ -100,7 +100,7 @@ namespace ComBridge
             object[] vParms;
             // A single non-array value is wrapped in a one-element array because the service
             // contract takes object[]. For example, a Params of 5 is sent as {5}.
-            if (Params is System.Object[] && !(Params is System.DBNull))
+            if (Params is System.Object[])
                     vParms = (object[])Params;
             else
             {
@@ -443,8 +443,7 @@ namespace ComBridge
             try
             {
                 object[] vParms = (object[])pDataIN;
-                int t = com.GenerarRMT(vParms);                
-                return t;
+                return com.GenerarRMT(vParms);
             }
             catch (System.ServiceModel.FaultException e)
             {
