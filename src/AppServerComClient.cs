@@ -489,9 +489,9 @@ namespace ComBridge
         }
 
         /// <summary>
-        /// Like AS_GetRecords, this retries once after re-login on a communication error, but not
-        /// on a timeout. The input is cast again inside the handler because the variables in the
-        /// try block are out of scope there.
+        /// Like AS_GetRecords, this retries once after re-login on a communication error; unlike it,
+        /// not on a timeout. The input is cast again inside the handler because the variables in
+        /// the try block are out of scope there.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
